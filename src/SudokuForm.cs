@@ -75,8 +75,8 @@ namespace Sudoku
             {
                 String path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
 
-                string bitmapName = path + "\\num" + i + ".bmp";
-                string user_bitmapName = path + "\\user_num" + i + ".bmp";
+                string bitmapName = Path.Combine(path, "num" + i + ".bmp");
+                string user_bitmapName = Path.Combine(path, "user_num" + i + ".bmp");
 
                 numbers[i-1] = new Bitmap(bitmapName);
                 user_numbers[i-1] = new Bitmap(user_bitmapName);

@@ -609,7 +609,8 @@ namespace Sudoku
 
         /// <summary>
         /// Dragging a given copies its digit into the target and leaves the given in place; a
-        /// player digit is moved and its source cleared. If from equals to the cell ends up blank.
+        /// player digit is moved and its source cleared. A player digit dropped on its own cell
+        /// stays.
         /// </summary>
         public void Move(Position from, Position to)
         {
@@ -617,7 +618,7 @@ namespace Sudoku
             {
                 playfield[to.x, to.y] = given[from.x, from.y];
             }
-            else
+            else if (from.x != to.x || from.y != to.y)
             {
                 playfield[to.x, to.y] = playfield[from.x, from.y];
                 playfield[from.x, from.y] = NONSET;

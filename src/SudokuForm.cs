@@ -187,6 +187,7 @@ namespace Sudoku
                             can_move = true;
                         }
                         menuRecall.Click -= recaller;
+                        Invalidate();
                         break;
                     case "Save":
                         SaveFileDialog saveDialog = new SaveFileDialog();

@@ -241,8 +241,9 @@ namespace Sudoku
         void RememberState(Object sender, EventArgs e)
         {
             s.Remember();
-            // Recall only acts after something is remembered; each Remember adds the handler
-            // again, so it may then run more than once per click.
+            // Recall only acts after something is remembered; the handler is taken off first so
+            // that it is hooked once however often Remember is chosen.
+            menuRecall.Click -= recaller;
             menuRecall.Click += recaller;
         }
 

@@ -94,6 +94,7 @@ namespace Sudoku
                 {
                     selectedNumber = 0;
                 }
+                selectedPosition = null;
             }
             else if (e.X > 10 && e.X < 214 &&
                      e.Y > 35 && e.Y < 239)
@@ -104,6 +105,7 @@ namespace Sudoku
                 int y = (e.Y - 35) * 9 / 204;
 
                 selectedPosition = new Position(x, y);
+                selectedNumber = 0;
             }
         }
 

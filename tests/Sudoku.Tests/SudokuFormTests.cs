@@ -42,7 +42,22 @@ namespace Sudoku.Tests
             // Drags digit from the bar onto the cell p.
             public void Place(byte digit, Position p)
             {
-                Drag(15 + (digit - 1) * 25, 15, 10 + (204 * p.x + 102) / 9, 35 + (204 * p.y + 102) / 9);
+                Drag(15 + (digit - 1) * 25, 15, X(p), Y(p));
+            }
+
+            public void Move(Position from, Position to)
+            {
+                Drag(X(from), Y(from), X(to), Y(to));
+            }
+
+            static int X(Position p)
+            {
+                return 10 + (204 * p.x + 102) / 9;
+            }
+
+            static int Y(Position p)
+            {
+                return 35 + (204 * p.y + 102) / 9;
             }
         }
 
@@ -62,6 +77,23 @@ namespace Sudoku.Tests
 
                 Assert.Contains(Cells(), p => form.Game.IsGiven(p));
                 Assert.Contains(Cells(), p => !form.Game.IsGiven(p));
+            }
+        }
+
+        [Fact]
+        public void MoveDigit_DragsACellEvenAfterABarDigitWasDroppedOutsideTheGrid()
+        {
+            using (PlayedForm form = new PlayedForm())
+            {
+                form.Choose("Easy");
+                Position[] blanks = Cells().Where(p => !form.Game.IsGiven(p)).ToArray();
+                form.Place(5, blanks[0]);
+
+                form.Drag(215, 15, 100, 250);
+                form.Move(blanks[0], blanks[1]);
+
+                Assert.Equal(Grid.NONSET, form.Game.GetValue(blanks[0]));
+                Assert.Equal(5, form.Game.GetValue(blanks[1]));
             }
         }
 

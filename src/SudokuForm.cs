@@ -137,8 +137,8 @@ namespace Sudoku
             {
                 // Releasing a grid cell outside the grid erases it; givens are unaffected because
                 // Delete only touches playfield.
-                if (e.X < 10 || e.X > 214 ||
-                    e.Y < 35 || e.Y > 239)
+                if (e.X < 10 || e.X >= 214 ||
+                    e.Y < 35 || e.Y >= 239)
                 {
                     s.Delete(selectedPosition);
                     selectedNumber = 0;

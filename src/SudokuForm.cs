@@ -285,6 +285,7 @@ namespace Sudoku
                     DrawBox(g, pen, 2 + (i) * 67 + x, 2 + (j) * 67 + y, i, j);
                 }
             }
+            pen.Dispose();
         }
 
         void DrawBox(Graphics g, Pen pen, int x, int y, int lala, int lulu)
@@ -333,6 +334,7 @@ namespace Sudoku
                 {
                     components.Dispose();
                 }
+                g.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -21,20 +21,24 @@ namespace Sudoku
         }
 
         /// <summary>
-        /// The reader is closed only when FromFile returns without throwing.
+        /// The reader is closed even when FromFile throws.
         /// </summary>
         public void Open(string filename)
         {
-            StreamReader file = new StreamReader(filename);
-            grid.FromFile(file);
-            file.Close();
+            using (StreamReader file = new StreamReader(filename))
+            {
+                grid.FromFile(file);
+                file.Close();
+            }
         }
 
         public void Save(string filename)
         {
-            StreamWriter file = new StreamWriter(filename);
-            grid.ToFile(file);
-            file.Close();
+            using (StreamWriter file = new StreamWriter(filename))
+            {
+                grid.ToFile(file);
+                file.Close();
+            }
         }
 
         public int Test(Position p, byte v)

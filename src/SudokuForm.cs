@@ -288,7 +288,7 @@ namespace Sudoku
             pen.Dispose();
         }
 
-        void DrawBox(Graphics g, Pen pen, int x, int y, int lala, int lulu)
+        void DrawBox(Graphics g, Pen pen, int x, int y, int boxColumn, int boxRow)
         {
             int length = 21;
 
@@ -301,9 +301,8 @@ namespace Sudoku
                 {
                     for (int j = 0; j < 3; j++)
                     {
-                        // lala and lulu are the box column and row; j steps across and i down
-                        // inside the box.
-                        Position p = new Position(lala * 3 + j, lulu * 3 + i);
+                        // j steps across and i down inside the box.
+                        Position p = new Position(boxColumn * 3 + j, boxRow * 3 + i);
 
                         byte value = s.GetValue(p);
 

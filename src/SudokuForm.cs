@@ -20,16 +20,16 @@ namespace Sudoku
         System.EventHandler recaller;
 
         private System.ComponentModel.IContainer components;
-        private MainMenu mainMenu1;
-        private MenuItem menuItem1;
+        private MainMenu mainMenu;
+        private MenuItem menuMain;
         private MenuItem menuNew;
         private MenuItem menuOpen;
         private MenuItem menuSave;
         private MenuItem menuClose;
-        private MenuItem menuItem2;
-        private MenuItem menuItem3;
-        private MenuItem menuItem4;
-        private MenuItem menuItem5;
+        private MenuItem menuEasy;
+        private MenuItem menuMedium;
+        private MenuItem menuHard;
+        private MenuItem menuImprobable;
         private MenuItem menuHelp;
         private MenuItem menuRemember;
         private MenuItem menuRecall;
@@ -46,10 +46,10 @@ namespace Sudoku
             //Constructoren, um auf Mouse-Bewegungen innerhalb des SudokuGrids und das Beenden des Spiels zu reagieren
             Closing += new System.ComponentModel.CancelEventHandler(this.MyClose);
             menuClose.Click += new System.EventHandler(this.MenuHandler);
-            menuItem2.Click += new System.EventHandler(this.MenuHandler);
-            menuItem3.Click += new System.EventHandler(this.MenuHandler);
-            menuItem4.Click += new System.EventHandler(this.MenuHandler);
-            menuItem5.Click += new System.EventHandler(this.MenuHandler);
+            menuEasy.Click += new System.EventHandler(this.MenuHandler);
+            menuMedium.Click += new System.EventHandler(this.MenuHandler);
+            menuHard.Click += new System.EventHandler(this.MenuHandler);
+            menuImprobable.Click += new System.EventHandler(this.MenuHandler);
             menuSave.Click += new System.EventHandler(this.MenuHandler);
             menuOpen.Click += new System.EventHandler(this.MenuHandler);
             
@@ -344,13 +344,13 @@ namespace Sudoku
         /// </summary>
         private void InitializeComponent()
         {
-            this.mainMenu1 = new System.Windows.Forms.MainMenu();
-            this.menuItem1 = new System.Windows.Forms.MenuItem();
+            this.mainMenu = new System.Windows.Forms.MainMenu();
+            this.menuMain = new System.Windows.Forms.MenuItem();
             this.menuNew = new System.Windows.Forms.MenuItem();
-            this.menuItem2 = new System.Windows.Forms.MenuItem();
-            this.menuItem3 = new System.Windows.Forms.MenuItem();
-            this.menuItem4 = new System.Windows.Forms.MenuItem();
-            this.menuItem5 = new System.Windows.Forms.MenuItem();
+            this.menuEasy = new System.Windows.Forms.MenuItem();
+            this.menuMedium = new System.Windows.Forms.MenuItem();
+            this.menuHard = new System.Windows.Forms.MenuItem();
+            this.menuImprobable = new System.Windows.Forms.MenuItem();
             this.menuOpen = new System.Windows.Forms.MenuItem();
             this.menuSave = new System.Windows.Forms.MenuItem();
             this.menuClose = new System.Windows.Forms.MenuItem();
@@ -359,42 +359,42 @@ namespace Sudoku
             this.menuRecall = new System.Windows.Forms.MenuItem();
             this.SuspendLayout();
             // 
-            // mainMenu1
+            // mainMenu
             // 
-            this.mainMenu1.MenuItems.Add(this.menuItem1);
-            this.mainMenu1.MenuItems.Add(this.menuHelp);
+            this.mainMenu.MenuItems.Add(this.menuMain);
+            this.mainMenu.MenuItems.Add(this.menuHelp);
             // 
-            // menuItem1
+            // menuMain
             // 
-            this.menuItem1.MenuItems.Add(this.menuNew);
-            this.menuItem1.MenuItems.Add(this.menuOpen);
-            this.menuItem1.MenuItems.Add(this.menuSave);
-            this.menuItem1.MenuItems.Add(this.menuClose);
-            this.menuItem1.Text = "Menu";
+            this.menuMain.MenuItems.Add(this.menuNew);
+            this.menuMain.MenuItems.Add(this.menuOpen);
+            this.menuMain.MenuItems.Add(this.menuSave);
+            this.menuMain.MenuItems.Add(this.menuClose);
+            this.menuMain.Text = "Menu";
             // 
             // menuNew
             // 
-            this.menuNew.MenuItems.Add(this.menuItem2);
-            this.menuNew.MenuItems.Add(this.menuItem3);
-            this.menuNew.MenuItems.Add(this.menuItem4);
-            this.menuNew.MenuItems.Add(this.menuItem5);
+            this.menuNew.MenuItems.Add(this.menuEasy);
+            this.menuNew.MenuItems.Add(this.menuMedium);
+            this.menuNew.MenuItems.Add(this.menuHard);
+            this.menuNew.MenuItems.Add(this.menuImprobable);
             this.menuNew.Text = "New";
             // 
-            // menuItem2
+            // menuEasy
             // 
-            this.menuItem2.Text = "Easy";
+            this.menuEasy.Text = "Easy";
             // 
-            // menuItem3
+            // menuMedium
             // 
-            this.menuItem3.Text = "Medium";
+            this.menuMedium.Text = "Medium";
             // 
-            // menuItem4
+            // menuHard
             // 
-            this.menuItem4.Text = "Hard";
+            this.menuHard.Text = "Hard";
             // 
-            // menuItem5
+            // menuImprobable
             // 
-            this.menuItem5.Text = "Improbable";
+            this.menuImprobable.Text = "Improbable";
             // 
             // menuOpen
             // 
@@ -428,7 +428,7 @@ namespace Sudoku
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.AutoScroll = true;
             this.ClientSize = new System.Drawing.Size(240, 268);
-            this.Menu = this.mainMenu1;
+            this.Menu = this.mainMenu;
             this.Name = "SudokuForm";
             this.Text = "Sudoku";
             this.ResumeLayout(false);

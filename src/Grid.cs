@@ -128,7 +128,7 @@ namespace Sudoku
 
             int possibles;
 
-            int hitpoints = 0;
+            int blanks = 0;
 
             for (int y = 0; y < 9; y++)
             {
@@ -136,9 +136,9 @@ namespace Sudoku
                 {
                     if (state[x, y] == NONSET)
                     {
-                        // hitpoints counts blanks left; when it is 1 the cell being filled is the
+                        // blanks counts the blank cells; when it is 1 the cell being filled is the
                         // last one, so the grid is complete without another recursion.
-                        hitpoints++;
+                        blanks++;
 
                         possibles = 0;
 
@@ -170,7 +170,7 @@ namespace Sudoku
                 }
             }
 
-            /*  hitpoints is the count of nonset fields in the Grid
+            /*  blanks is the count of nonset fields in the Grid
              *  BestPosition is the position of nonset field with the smallest number of possible solutions
              *  Hint is a list of numbers which can be set to BestPosition. 
              *       So hint optains one of them, then tries to solve the Grid recursive lifes. 
@@ -190,7 +190,7 @@ namespace Sudoku
                 if (i != NONSET)
                 {
                     state[bestPosition.x, bestPosition.y] = i;
-                    if (hitpoints == 1)
+                    if (blanks == 1)
                     {
                         // Only the first completed grid is stored; solution then refers to the
                         // same array as state, not a copy.
@@ -489,7 +489,7 @@ namespace Sudoku
         /// </summary>
         public void ToFile(StreamWriter file)
         {
-            char[] lineBegin = new char[9];
+            char[] rowDigits = new char[9];
 
             for (int i = 0; i < 9; i++)
             {
@@ -497,9 +497,9 @@ namespace Sudoku
                 file.Write(""+i+";");
                 for (int x = 0; x < 9; x++)
                 {
-                    lineBegin[x] = (char)(solution[x, i] + 48);
+                    rowDigits[x] = (char)(solution[x, i] + 48);
                 }
-                file.Write(lineBegin);
+                file.Write(rowDigits);
                 file.Write('\n');
             }
 
@@ -509,9 +509,9 @@ namespace Sudoku
                 file.Write("" + i + ";");
                 for (int x = 0; x < 9; x++)
                 {
-                    lineBegin[x] = (char)(given[x, i] + 48);
+                    rowDigits[x] = (char)(given[x, i] + 48);
                 }
-                file.Write(lineBegin);
+                file.Write(rowDigits);
                 file.Write('\n');
             }
             for (int i = 0; i < 9; i++)
@@ -520,9 +520,9 @@ namespace Sudoku
                 file.Write("" + i + ";");
                 for (int x = 0; x < 9; x++)
                 {
-                    lineBegin[x] = (char)(playfield[x, i] + 48);
+                    rowDigits[x] = (char)(playfield[x, i] + 48);
                 }
-                file.Write(lineBegin);
+                file.Write(rowDigits);
                 file.Write('\n');
             }
         }

@@ -212,10 +212,8 @@ namespace Sudoku
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            Graphics g = e.Graphics;
-
-            DrawNumbers(g);
-            DrawGrid(g);
+            DrawNumbers(e.Graphics);
+            DrawGrid(e.Graphics);
         }
 
         void MyClose(Object sender, CancelEventArgs e)
@@ -282,7 +280,7 @@ namespace Sudoku
                 for (int i = 0; i < 3; i++)
                 {
                     // Boxes sit 67 pixels apart with a 2 pixel inset, three 21-pixel cells each.
-                    DrawBox(g, pen, 2 + (i) * 67 + x, 2 + (j) * 67 + y, i, j);
+                    DrawBox(g, pen, 2 + i * 67 + x, 2 + j * 67 + y, i, j);
                 }
             }
             pen.Dispose();
